@@ -3,8 +3,6 @@ using Hnc.Controls;
 using Hnc.Office.Controls;
 using Hnc.Office.Dlg;
 using Hnc.Controls.Manager;
-using Hnc.Frame.Impl;
-using Hnc.Frame.Manager;
 using Hnc.Frame;
 
 namespace HncFinder

@@ -6,11 +6,6 @@
  * before the native instance. A repeated launch only activates the running instance's current
  * frame.
  */
-using Hnc.Frame.Module.API;
-using Hnc.Frame.UIModule;
-using Hnc.Frame.UIModule.UserControls.TitleBars;
-using Hnc.Frame.View;
-using Hnc.Frame.ViewModel;
 using Microsoft.VisualBasic.ApplicationServices;
 using System;
 

@@ -79,9 +79,9 @@ namespace HncFinder.Dlg
 
         private void UnregisterEvent()
         {
-            this.ChangeToIndexing.Dispose();
-            this.ChangeToIndexingFinished.Dispose();
-            this.ShowSearchData.Dispose();
+            this.ChangeToIndexing = null;
+            this.ChangeToIndexingFinished = null;
+            this.ShowSearchData = null;
         }
         #endregion // Dispose
 
