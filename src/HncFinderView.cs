@@ -180,6 +180,27 @@ namespace HncFinder
 
             previewEdit = Find("IDC_PreviewEdit", true) as Widgets.ITextEditable;
 
+            // Saved folders, oldest first as they were added, and saved search keywords
+            List<string> folders = HncFinderApp.RecentManager.GetIndexedFolderDirList();
+            if (list != null && folders != null)
+            {
+                for (int i = folders.Count - 1; i >= 0; i--)
+                {
+                    list.AddItem(new Data(folders[i], null, null));
+                    HncFinderApp.Instance.FinderManagerProxy.AddPath(folders[i]);
+                }
+            }
+
+            List<string> keywords = HncFinderApp.RecentManager.GetSearchKeywordList();
+            if (searchCombo != null && keywords != null)
+            {
+                foreach (string keyword in keywords)
+                    searchCombo.InsertItem(searchCombo.ItemsCount, new Data(keyword));
+            }
+
+            UpdateIndexButton();
+            UpdateDeleteButton();
+
             // н„ҙ лӘЁл“ңмҷҖ кІҖмғү мҠӨн…Ңмқҙм§Җ м„Өм •
             CurTab = TabType.TotalTab;
             IsSearched = false;

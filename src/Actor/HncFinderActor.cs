@@ -532,4 +532,15 @@ namespace HncFinder.Actor
     }
     #endregion // AboutDlgActor
 
+    #region ExitHncFinderActor
+    internal class ExitHncFinderActor : HncFinderActor
+    {
+        protected override bool OnRun(RunEventArgs args)
+        {
+            HncFinderApp.Instance.FrameWindow.Close();
+            return true;
+        }
+    }
+    #endregion // ExitHncFinderActor
+
 }

@@ -2,7 +2,7 @@
  * Stand-in for the Hnc.* UI framework's frame: the frame engine, the frame window built on a WPF
  * Window, and the loader of layout files. A layout is an XML file in the program's folder whose
  * element names are widget classes, with the attributes id, command, caption (a string id),
- * shortcut (a key such as F1 or Ctrl+O), orientation, width and height; children nest.
+ * shortcut (a key such as F1 or Ctrl+O), orientation, fill, width and height; children nest.
  */
 using System;
 using System.ComponentModel;

@@ -504,13 +504,13 @@ namespace Hnc.Controls.Widgets
 namespace Hnc.Controls.Panels
 {
     // Lays its children one after another, top to bottom or, with orientation="Horizontal", left
-    // to right; the last one fills what is left.
+    // to right; with fill="true" the last one fills what is left.
     public class Linear : Views.View
     {
         internal Linear(Engine engine, XElement xml)
             : base(engine, xml)
         {
-            DockPanel panel = new DockPanel();
+            DockPanel panel = new DockPanel { LastChildFill = (bool?)xml.Attribute("fill") == true };
             Dock dock = (string)xml.Attribute("orientation") == "Horizontal" ? Dock.Left : Dock.Top;
             foreach (XElement element in xml.Elements())
             {
