@@ -162,6 +162,8 @@ namespace AppModule
 
             lock (sync)
             {
+                indexedFolders.Clear();
+                entries.Clear();
                 try
                 {
                     using (BinaryReader reader = new BinaryReader(File.OpenRead(IndexFile)))
