@@ -43,8 +43,7 @@ namespace Hnc.Controls.Widgets
             : base(engine, xml)
         {
             native = control;
-            control.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(Clicked));
-            control.AddHandler(MenuItem.ClickEvent, new RoutedEventHandler(Clicked));
+            control.AddHandler(control is MenuItem ? MenuItem.ClickEvent : ButtonBase.ClickEvent, new RoutedEventHandler(Clicked));
             Caption = UxXmlLoader.Caption(engine, xml);
         }
 

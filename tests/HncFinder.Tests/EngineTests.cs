@@ -30,6 +30,7 @@ namespace HncFinder.Tests
                 engine.DeletePath(folder);
                 Directory.Delete(folder, true);
             }
+            engine.FlushForReIndex();
         }
 
         // A new folder to index, with trailing separator as AddDirDlgActor adds it, holding files
