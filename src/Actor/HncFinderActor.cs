@@ -132,6 +132,7 @@ namespace HncFinder.Actor
                     return false;
             }
             
+            HncFinderApp.Instance.View.IsSearching = true;
             if (!HncFinderApp.Instance.FinderManagerProxy.CheckIndexFolder())
             {
                 if (HncFinderApp.ControlEngine.Framework.WarningMessageUsingKey("IDS_NeedIndexingFolder", "IDS_AppName", 4) == 6)
@@ -141,7 +142,6 @@ namespace HncFinder.Actor
                 }
             }
             
-            HncFinderApp.Instance.View.IsSearching = true;
             HncFinderApp.Instance.View.ShowSearchData();
             return true;
         }
