@@ -266,7 +266,7 @@ namespace HncFinder
                 return selectedIndex;
 
             DataTable dataTable = CurListView.dataTable;
-            DataRow[] rows = dataTable.Select();
+            DataRow[] rows = dataTable.Select(null, dataTable.DefaultView.Sort);
             if (rows == null)
                 return -1;
 
@@ -319,7 +319,7 @@ namespace HncFinder
 			DataRow selectedRow = null;
 			if (selectedIndex != -1)
 			{
-				rows = CurListView.dataTable.Select();
+				rows = CurListView.dataTable.Select(null, view.Sort);
 				selectedRow = (rows != null) ? rows[selectedIndex] : null;
 			}
 
@@ -334,7 +334,7 @@ namespace HncFinder
 				view.Sort = string.Format("{0} ASC", Header[headerIndex].BindingName);
 
 			// м •л ¬лҗң ListViewмқҳ м„ нғқлҗң мқёлҚұмҠӨлҘј м—…лҚ°мқҙнҠё
-			rows = CurListView.dataTable.Select();
+			rows = CurListView.dataTable.Select(null, view.Sort);
 			if (rows == null) return;
 
 			int index = -1;
@@ -372,7 +372,7 @@ namespace HncFinder
             if (dataTable == null)
                 return false;
 
-            DataRow[] rows = dataTable.Select();
+            DataRow[] rows = dataTable.Select(null, dataTable.DefaultView.Sort);
             if (rows == null || rows.Count() != CurListView.RowCount)
                 return false;
 

@@ -368,7 +368,7 @@ namespace HncFinder.Actor
             DataTable dataTable = curListView.dataTable;
             if (dataTable == null)
                 return false;
-            DataRow[] dataRows = dataTable.Select();
+            DataRow[] dataRows = dataTable.Select(null, dataTable.DefaultView.Sort);
             if (dataRows == null || dataRows.Count() != curListView.RowCount)
                 return false;
 

@@ -355,7 +355,7 @@ namespace Hnc.Controls.Widgets
 
     // A grid of rows whose columns are its Header children (caption, binding). dataTable holds the
     // rows, one column per header named by its binding; the first column holds Data, shown with
-    // its image and tool tip. SelectedIndex counts rows in dataTable.Select() order.
+    // its image and tool tip. SelectedIndex counts rows in the order shown, dataTable.DefaultView's.
     public class ListView : View
     {
         public DataTable dataTable = new DataTable();
@@ -441,16 +441,8 @@ namespace Hnc.Controls.Widgets
 
         public int SelectedIndex
         {
-            get
-            {
-                DataRowView item = List.SelectedItem as DataRowView;
-                return item == null ? -1 : Array.IndexOf(dataTable.Select(), item.Row);
-            }
-            set
-            {
-                DataRow row = value < 0 ? null : dataTable.Select()[value];
-                List.SelectedItem = dataTable.DefaultView.Cast<DataRowView>().FirstOrDefault(item => item.Row == row);
-            }
+            get { return List.SelectedIndex; }
+            set { List.SelectedIndex = value; }
         }
 
         private System.Windows.Controls.ListView List
