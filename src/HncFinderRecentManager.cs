@@ -21,7 +21,7 @@ namespace HncFinder
         {
             // Returns null when nothing is stored; CheckIndexedFolder treats that as version
             // 0.0.0.0.
-            string cateloge = PathManager.AppName;
+            string category = PathManager.AppName;
 
             // 카테고리 이름 : DocFinderInfos
             string section = "DocFinderInfos";
@@ -32,7 +32,7 @@ namespace HncFinder
             // elemet : Version
             string element = "Version";
 
-            int count = IniManager.GetElementCount(cateloge, section, item);
+            int count = IniManager.GetElementCount(category, section, item);
 
             // data가 없을경우
             if (count == 0)
@@ -42,7 +42,7 @@ namespace HncFinder
 
             else
             {
-                string data = XmlToData(IniManager.GetElement(cateloge, section, item), element);
+                string data = XmlToData(IniManager.GetElement(category, section, item), element);
                 return data;
             }
         }
@@ -55,17 +55,17 @@ namespace HncFinder
             if (string.IsNullOrEmpty(appVersion))
                 return;
 
-            string path = PathManager.AppName;
+            string category = PathManager.AppName;
 
             string section = "DocFinderInfos";
             string item = "AppInfo";
             string element = "Version";
 
             // AppInfos Clear
-            IniManager.Clear(path, section, item);
+            IniManager.Clear(category, section, item);
 
             string data = DataToXml(item, element, appVersion);    // 데이터 추가
-            IniManager.AddData(path, section, data);
+            IniManager.AddData(category, section, data);
         }
 
         // Indexed folder 추가
@@ -76,7 +76,7 @@ namespace HncFinder
             if (string.IsNullOrEmpty(folderDir))
                 return;
 
-            string path = PathManager.AppName;
+            string category = PathManager.AppName;
 
             string section = "DocFinderInfos";
             string item = "IndexInfo";
@@ -103,12 +103,12 @@ namespace HncFinder
             pathList.Insert(0, folderDir);  // 폴더 리스트에 추가
 
             // 저장
-            IniManager.Clear(path, section, item);
+            IniManager.Clear(category, section, item);
             // The whole list is rewritten after clearing, with the added folder at index 0.
             for (int i = 0; i < pathList.Count; ++i)
             {
                 string data = DataToXml(item, element, pathList[i]);    // 데이터 추가
-                IniManager.AddData(path, section, data);
+                IniManager.AddData(category, section, data);
             }
 
         }
@@ -121,7 +121,7 @@ namespace HncFinder
             if (string.IsNullOrEmpty(path))
                 return;
 
-            string cateloge = PathManager.AppName;
+            string category = PathManager.AppName;
 
             string section = "DocFinderInfos";
             string item = "IndexInfo";
@@ -146,18 +146,18 @@ namespace HncFinder
             }
 
             // 저장
-            IniManager.Clear(cateloge, section, item);
+            IniManager.Clear(category, section, item);
             for (int i = 0; i < pathList.Count; ++i)
             {
                 string data = DataToXml(item, element, pathList[i]);    // 데이터 추가
-                IniManager.AddData(cateloge, section, data);
+                IniManager.AddData(category, section, data);
             }
         }
 
         // Indexed folder List 가져옴
         public List<string> GetIndexedFolderDirList()
         {
-            string cateloge = PathManager.AppName;
+            string category = PathManager.AppName;
 
             // 카테고리 이름 : DocFinderInfos
             string section = "DocFinderInfos";
@@ -170,7 +170,7 @@ namespace HncFinder
 
             // Reads each element by position and drops empty values, so the list can be shorter
             // than the stored count.
-            int count = IniManager.GetElementCount(cateloge, section, item);
+            int count = IniManager.GetElementCount(category, section, item);
 
             // data가 없을경우
             if (count == 0)
@@ -183,7 +183,7 @@ namespace HncFinder
                 List<string> pathList = new List<string>();
                 for (int i = 0; i < count; ++i)
                 {
-                    string path = XmlToData(IniManager.GetElement(cateloge, section, item, i), element);
+                    string path = XmlToData(IniManager.GetElement(category, section, item, i), element);
                     if (string.IsNullOrEmpty(path) == false)
                         pathList.Add(path.ToString());
                 }
@@ -194,7 +194,7 @@ namespace HncFinder
         // 검색키워드 불러옴
         public List<string> GetSearchKeywordList()
         {
-            string cateloge = PathManager.AppName;
+            string category = PathManager.AppName;
 
             // 카테고리 이름 : DocFinderInfos
             string section = "DocFinderInfos";
@@ -207,7 +207,7 @@ namespace HncFinder
 
             // Returns null, not an empty list, when no keyword is stored, so callers must check
             // before iterating.
-            int count = IniManager.GetElementCount(cateloge, section, item);
+            int count = IniManager.GetElementCount(category, section, item);
 
             // data가 없을경우
             if (count == 0)
@@ -220,7 +220,7 @@ namespace HncFinder
                 List<string> keywordList = new List<string>();
                 for (int i = 0; i < count; ++i)
                 {
-                    string keyword = XmlToData(IniManager.GetElement(cateloge, section, item, i), element);
+                    string keyword = XmlToData(IniManager.GetElement(category, section, item, i), element);
                     if (string.IsNullOrEmpty(keyword) == false)
                         keywordList.Add(keyword);
                 }
@@ -236,7 +236,7 @@ namespace HncFinder
             if (keywordList == null)
                 return;
 
-            string cateloge = PathManager.AppName;
+            string category = PathManager.AppName;
 
             // 카테고리 이름 : DocFinderInfos
             string section = "DocFinderInfos";
@@ -248,11 +248,11 @@ namespace HncFinder
             string element = "Keyword";
 
             // 저장
-            IniManager.Clear(cateloge, section, item);
+            IniManager.Clear(category, section, item);
             for (int i = 0; i < keywordList.Count; ++i)
             {
                 string data = DataToXml(item, element, keywordList[i]);    // 데이터 추가
-                IniManager.AddData(cateloge, section, data);
+                IniManager.AddData(category, section, data);
             }
 
         }
@@ -263,7 +263,7 @@ namespace HncFinder
             // tabType indexes the four items in order (total, document, file, folder), so a value
             // outside 0 to 3 throws. Columns follow the six element names, and by default only
             // name, date and path are shown.
-            string cateloge = PathManager.AppName;
+            string category = PathManager.AppName;
 
             // 섹션 이름 : DocFinderInfos
             string section = "DocFinderInfos";
@@ -276,21 +276,21 @@ namespace HncFinder
             string[] initValue = { "true", "false", "false", "true", "false", "true" };
 
             // 아이템이 없으면 기본값 생성
-            int count = IniManager.GetElementCount(cateloge, section, item_tabType);
+            int count = IniManager.GetElementCount(category, section, item_tabType);
             // A missing item is created with the defaults; an item holding more than one element
             // is also reset to them before reading.
             if (count == 0)
             {
-                IniManager.SetData(cateloge, section, item_tabType, element, initValue);
+                IniManager.SetData(category, section, item_tabType, element, initValue);
             }
 
             if (count > 1)
             {
-                IniManager.SetData(cateloge, section, item_tabType, element, initValue);
+                IniManager.SetData(category, section, item_tabType, element, initValue);
             }
 
             // The returned strings are in element order, one per column.
-            List<string> headerInfo = XmlToData(IniManager.GetElement(cateloge, section, item_tabType), element);
+            List<string> headerInfo = XmlToData(IniManager.GetElement(category, section, item_tabType), element);
             return headerInfo;
         }
 
@@ -300,7 +300,7 @@ namespace HncFinder
             if (headerInfo == null)
                 return;
 
-            string cateloge = PathManager.AppName;
+            string category = PathManager.AppName;
 
             // 섹션 이름 : DocFinderInfos
             string section = "DocFinderInfos";
@@ -315,14 +315,14 @@ namespace HncFinder
                 return;
 
             // 초기화
-            IniManager.Clear(cateloge, section, item[tabType]);
+            IniManager.Clear(category, section, item[tabType]);
 
             // 엘리먼트 값 추가
             for (int i = 0; i < headerInfo.Count; ++i)
             {
                 // Each value is written under its column name after the item is cleared, giving
                 // the single six-value element that GetHeaderVisibilityList reads back.
-                IniManager.SetValue(cateloge, section, item[tabType], element[i], headerInfo[i]);
+                IniManager.SetValue(category, section, item[tabType], element[i], headerInfo[i]);
             }
         }
 

@@ -26,7 +26,7 @@ namespace AppModule
         private const int WM_INDEXING_PROGRESS = 1124;
         private const int WM_INDEX_STATUS_SET_DIRECTORY = 1125;
         private const int WM_INDEX_STATUS_COMPLETE = 1126;
-        private const int WM_INDEX_STATUS_SET_PHSAE = 1127;
+        private const int WM_INDEX_STATUS_SET_PHASE = 1127;
         private const int WM_SEARCH_RESULT = 1128;
         #endregion
 
@@ -357,9 +357,9 @@ namespace AppModule
         {
             List<List<FileSystemInfo>> items = roots.Select(root => Walk(new DirectoryInfo(root), new List<FileSystemInfo>())).ToList();
 
-            Post(hwnd, WM_INDEX_STATUS_SET_PHSAE, 0, items.Sum(list => list.Count));
-            Post(hwnd, WM_INDEX_STATUS_SET_PHSAE, 2, 0);
-            Post(hwnd, WM_INDEX_STATUS_SET_PHSAE, 1, 0);
+            Post(hwnd, WM_INDEX_STATUS_SET_PHASE, 0, items.Sum(list => list.Count));
+            Post(hwnd, WM_INDEX_STATUS_SET_PHASE, 2, 0);
+            Post(hwnd, WM_INDEX_STATUS_SET_PHASE, 1, 0);
 
             int done = 0;
             for (int i = 0; i < roots.Count && !stopping; i++)
@@ -399,7 +399,7 @@ namespace AppModule
 
             if (!stopping)
             {
-                Post(hwnd, WM_INDEX_STATUS_SET_PHSAE, 3, 0);
+                Post(hwnd, WM_INDEX_STATUS_SET_PHASE, 3, 0);
                 Post(hwnd, WM_INDEX_STATUS_COMPLETE, 0, 0);
             }
         }

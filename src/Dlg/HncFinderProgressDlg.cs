@@ -23,7 +23,7 @@ namespace HncFinder.Dlg
         private const int WM_INDEXING_PROGRESS = 1124;
         private const int WM_INDEX_STATUS_SET_DIRECTORY = 1125;
         private const int WM_INDEX_STATUS_COMPLETE = 1126;
-        private const int WM_INDEX_STATUS_SET_PHSAE = 1127;
+        private const int WM_INDEX_STATUS_SET_PHASE = 1127;
         #endregion
 
         #region ChangeToIndexing
@@ -129,7 +129,7 @@ namespace HncFinder.Dlg
         {
             if (!isSuspended && !isCompleted)
             {
-                ToSusendedState();
+                ToSuspendedState();
                 e.Cancel = true;
             }
         }
@@ -164,12 +164,12 @@ namespace HncFinder.Dlg
                     HncFinderApp.ControlEngine.Framework.WarningMessageUsingKey("IDS_ErrNotResumed");
             }
             else
-                ToSusendedState();
+                ToSuspendedState();
         }
         #endregion //pauseButton_Commanding
         
         #region ToSuspendedState
-        void ToSusendedState()
+        void ToSuspendedState()
         {
             pauseButton.Caption = HncFinderApp.StringManager.GetString("IDS_ReIndexing");
             closeButton.IsEnabled = true;
@@ -194,7 +194,7 @@ namespace HncFinder.Dlg
                     handled = true;
                     Close();
                     break;
-                case WM_INDEX_STATUS_SET_PHSAE:
+                case WM_INDEX_STATUS_SET_PHASE:
                     if (wParam.ToInt32() == 0 && 0 < lParam.ToInt32()) // phase number, total count
                     {
                         curProgress.Max = 100;
