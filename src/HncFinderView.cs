@@ -519,24 +519,24 @@ namespace HncFinder
             List<string> formatType = new List<string>();
             List<string> fileSize = new List<string>();
             List<string> author = new List<string>();
-            List<string> typeName = new List<string>();
+            List<string> filePath = new List<string>();
             List<IntPtr> fileIcon = new List<IntPtr>();
 
             // нҶ н”Ҫ л¬ём„ң
-            HncFinderApp.Instance.FinderManagerProxy.GetResultList((int)TabType.TotalTab, fileName, fileSize, formatType, author, dirPath, typeName, fileWriteTime, fileIcon);
+            HncFinderApp.Instance.FinderManagerProxy.GetResultList((int)TabType.TotalTab, fileName, fileSize, formatType, author, dirPath, filePath, fileWriteTime, fileIcon);
 
             for (int i = 0; i < fileName.Count; ++i)
             {
                 string name = fileName[i];
                 string writeTime = fileWriteTime[i];
-                string typeN = typeName[i];
+                string path = filePath[i];
                 string dir = dirPath[i];
                 string size = fileSize[i];
-                string authorNan = author[i];
+                string authorName = author[i];
                 string type = formatType[i];
                 IntPtr extractedIcon = fileIcon[i];
 
-                if (name != null && writeTime != null && typeN != null && dir != null && size != null && authorNan != null && type != null)
+                if (name != null && writeTime != null && path != null && dir != null && size != null && authorName != null && type != null)
                 {
                     Hnc.Controls.Image icon = Hnc.Controls.Image.CreateFromTransparentHBitmap(HncFinderApp.ControlEngine, extractedIcon);
                     string toolTip = string.Format("{0}: {1}\n{2}: {3}\n{4}: {5}\n{6}: {7}",
@@ -549,8 +549,8 @@ namespace HncFinder
                                           size,
                                           type,
                                           writeTime,
-                                          authorNan,
-                                          typeN);
+                                          authorName,
+                                          path);
                 }
             }
 
@@ -561,22 +561,22 @@ namespace HncFinder
             formatType.Clear();
             fileSize.Clear();
             author.Clear();
-            typeName.Clear();
+            filePath.Clear();
             fileIcon.Clear();
 
-            HncFinderApp.Instance.FinderManagerProxy.GetResultList((int)TabType.DocTab, fileName, fileSize, formatType, author, dirPath, typeName, fileWriteTime, fileIcon);
+            HncFinderApp.Instance.FinderManagerProxy.GetResultList((int)TabType.DocTab, fileName, fileSize, formatType, author, dirPath, filePath, fileWriteTime, fileIcon);
             for (int i = 0; i < fileName.Count; ++i)
             {
                 string name = fileName[i];
                 string writeTime = fileWriteTime[i];
-                string typeN = typeName[i];
+                string path = filePath[i];
                 string dir = dirPath[i];
                 string size = fileSize[i];
-                string authorNan = author[i];
+                string authorName = author[i];
                 string type = formatType[i];
                 IntPtr extractedIcon = fileIcon[i];
 
-                if (name != null && writeTime != null && typeN != null && dir != null && size != null && authorNan != null && type != null)
+                if (name != null && writeTime != null && path != null && dir != null && size != null && authorName != null && type != null)
                 {
                     Hnc.Controls.Image icon = Hnc.Controls.Image.CreateFromTransparentHBitmap(HncFinderApp.ControlEngine, extractedIcon);
                     string toolTip = string.Format("{0}: {1}\n{2}: {3}\n{4}: {5}\n{6}: {7}",
@@ -588,8 +588,8 @@ namespace HncFinder
                    size,
                    type,
                    writeTime,
-                   authorNan,
-                   typeN);
+                   authorName,
+                   path);
                 }
             }
 
@@ -600,21 +600,21 @@ namespace HncFinder
             formatType.Clear();
             fileSize.Clear();
             author.Clear();
-            typeName.Clear();
+            filePath.Clear();
             fileIcon.Clear();
 
-            HncFinderApp.Instance.FinderManagerProxy.GetResultList((int)TabType.FileTab, fileName, fileSize, formatType, author, dirPath, typeName, fileWriteTime, fileIcon);
+            HncFinderApp.Instance.FinderManagerProxy.GetResultList((int)TabType.FileTab, fileName, fileSize, formatType, author, dirPath, filePath, fileWriteTime, fileIcon);
             for (int i = 0; i < fileName.Count; ++i)
             {
                 string name = fileName[i];
                 string writeTime = fileWriteTime[i];
-                string typeN = typeName[i];
+                string path = filePath[i];
                 string size = fileSize[i];
-                string authorNan = author[i];
+                string authorName = author[i];
                 string type = formatType[i];
                 IntPtr extractedIcon = fileIcon[i];
 
-                if (name != null && writeTime != null && typeN != null && size != null && authorNan != null && type != null)
+                if (name != null && writeTime != null && path != null && size != null && authorName != null && type != null)
                 {
                     Hnc.Controls.Image icon = Hnc.Controls.Image.CreateFromTransparentHBitmap(HncFinderApp.ControlEngine, extractedIcon);
                     string toolTip = string.Format("{0}: {1}\n{2}: {3}\n{4}: {5}\n{6}: {7}",
@@ -626,8 +626,8 @@ namespace HncFinder
                    size,
                    type,
                    writeTime,
-                   authorNan,
-                   typeN);                }
+                   authorName,
+                   path);                }
             }
 
             // нҸҙлҚ” нғӯ
@@ -637,20 +637,20 @@ namespace HncFinder
             formatType.Clear();
             fileSize.Clear();
             author.Clear();
-            typeName.Clear();
+            filePath.Clear();
             fileIcon.Clear();
 
-            HncFinderApp.Instance.FinderManagerProxy.GetResultList((int)TabType.FolderTab, fileName, fileSize, formatType, author, dirPath, typeName, fileWriteTime, fileIcon);
+            HncFinderApp.Instance.FinderManagerProxy.GetResultList((int)TabType.FolderTab, fileName, fileSize, formatType, author, dirPath, filePath, fileWriteTime, fileIcon);
             for (int i = 0; i < fileName.Count; ++i)
             {
                 string name = fileName[i];
                 string writeTime = fileWriteTime[i];
-                string typeN = typeName[i];
+                string path = filePath[i];
                 string size = fileSize[i];
-                string authorNan = author[i];
+                string authorName = author[i];
                 string type = formatType[i];
                 IntPtr extractedIcon = fileIcon[i];
-                if (name != null && writeTime != null && typeN != null && size != null && authorNan != null && type != null)
+                if (name != null && writeTime != null && path != null && size != null && authorName != null && type != null)
                 {
                     Hnc.Controls.Image icon = Hnc.Controls.Image.CreateFromTransparentHBitmap(HncFinderApp.ControlEngine, extractedIcon);
                     string toolTip = string.Format("{0}: {1}\n{2}: {3}\n{4}: {5}\n{6}: {7}",
@@ -662,8 +662,8 @@ namespace HncFinder
                        size,
                        type,
                        writeTime,
-                       authorNan,
-                       typeN);
+                       authorName,
+                       path);
                 }
             }
 

@@ -376,13 +376,13 @@ namespace HncFinder.Actor
             if (items == null || items.Count() != headers.Count)
                 return false;
 
-            string motherPath = items[idx].ToString();
-            if (String.IsNullOrEmpty(motherPath))
+            string path = items[idx].ToString();
+            if (String.IsNullOrEmpty(path))
                 return false;
 
             IntPtr parentWnd = HncFinderApp.FrameManager.CurrentFrame.GetWindowHandle();
 
-            HncFinderApp.Instance.FinderManagerProxy.ShowProperties(motherPath, parentWnd);
+            HncFinderApp.Instance.FinderManagerProxy.ShowProperties(path, parentWnd);
 
             return true;
         }

@@ -520,9 +520,8 @@ namespace AppModule
             searching = false;
         }
 
-        // One row per result of the tab. The view shows typeNames in its path column, so that
-        // list holds full paths.
-        public void GetResultList(int tab, List<string> names, List<string> sizes, List<string> formats, List<string> authors, List<string> dirs, List<string> typeNames, List<string> writeTimes, List<IntPtr> icons)
+        // One row per result of the tab.
+        public void GetResultList(int tab, List<string> names, List<string> sizes, List<string> formats, List<string> authors, List<string> dirs, List<string> filePaths, List<string> writeTimes, List<IntPtr> icons)
         {
             if (results[tab] == null)
                 return;
@@ -534,7 +533,7 @@ namespace AppModule
                 formats.Add(entry.Extension.TrimStart('.').ToUpperInvariant());
                 authors.Add(entry.Author);
                 dirs.Add(Path.GetDirectoryName(entry.FullPath));
-                typeNames.Add(entry.FullPath);
+                filePaths.Add(entry.FullPath);
                 writeTimes.Add(entry.WriteTime.ToString("yyyy-MM-dd HH:mm"));
                 icons.Add(entry.IsFolder ? IntPtr.Zero : GetIcon(entry.FullPath));
             }
