@@ -443,20 +443,20 @@ namespace HncFinder
         public void UpdateDeleteButton()
         {
             if (deleteButton == null || list == null) return;
-            deleteButton.IsEnabled = ((list.SelectedIndexes.Count == 0) ? 0 : 1) != 0;
+            deleteButton.IsEnabled = list.SelectedIndexes.Count != 0;
         }
 
         public void UpdateIndexButton()
         {
             if (indexButton == null || list == null) return;
-            indexButton.IsEnabled = ((list.ItemsCount == 0) ? 0 : 1) != 0;
+            indexButton.IsEnabled = list.ItemsCount != 0;
         }
 
         public void UpdateOpenFileFolderButton()
         {
             if (CurListView == null || openFileButton == null || openFolderButton == null) return;
-            openFileButton.IsEnabled = !(CurListView.SelectedIndex == -1);
-            openFolderButton.IsEnabled = !(CurListView.SelectedIndex == -1);
+            openFileButton.IsEnabled = CurListView.SelectedIndex != -1;
+            openFolderButton.IsEnabled = CurListView.SelectedIndex != -1;
         }
 
         public void UpdateStatus(string statusText)
@@ -767,7 +767,7 @@ namespace HncFinder
             addButton.IsEnabled = true;
             deleteButton.IsEnabled = true;
 
-            searchButton.IsEnabled = (string.IsNullOrEmpty(searchCombo.Text) ? 0 : 1) != 0;
+            searchButton.IsEnabled = !string.IsNullOrEmpty(searchCombo.Text);
             searchCombo.IsEnabled = true;
             list.IsEnabled = true;
             tab.IsEnabled = true;
@@ -850,7 +850,7 @@ namespace HncFinder
             if (searchButton == null) return;
 
             string str = (te as Widgets.Combo).EditingText;
-            searchButton.IsEnabled = (string.IsNullOrEmpty(str) ? 0 : 1) != 0;
+            searchButton.IsEnabled = !string.IsNullOrEmpty(str);
         }
 
         private void list_Commanding(object sender, EventArgs e)
