@@ -250,12 +250,12 @@ namespace HncFinder
             if (listView == null) return;
 
             List<string> col = new List<string>();
-            col.Add((!listView.IsHiddenColumn(0)).ToString());
-            col.Add((!listView.IsHiddenColumn(1)).ToString());
-            col.Add((!listView.IsHiddenColumn(2)).ToString());
-            col.Add((!listView.IsHiddenColumn(3)).ToString());
-            col.Add((!listView.IsHiddenColumn(4)).ToString());
-            col.Add((!listView.IsHiddenColumn(5)).ToString());
+            col.Add((!listView.IsHiddenColumn((int)ListViewHeader.name)).ToString());
+            col.Add((!listView.IsHiddenColumn((int)ListViewHeader.size)).ToString());
+            col.Add((!listView.IsHiddenColumn((int)ListViewHeader.foramt)).ToString());
+            col.Add((!listView.IsHiddenColumn((int)ListViewHeader.date)).ToString());
+            col.Add((!listView.IsHiddenColumn((int)ListViewHeader.author)).ToString());
+            col.Add((!listView.IsHiddenColumn((int)ListViewHeader.path)).ToString());
 
             HncFinderApp.RecentManager.SetHeaderVisibilityList(tabType, col);
         }
@@ -390,7 +390,7 @@ namespace HncFinder
             if (string.IsNullOrEmpty(path))
                 return false;
 
-            NativeMethods.ShellExecute(new System.IntPtr(0), "open", path, null, null, NativeMethods.ShowCommands.SW_SHOWNORMAL);
+            NativeMethods.ShellExecute(IntPtr.Zero, "open", path, null, null, NativeMethods.ShowCommands.SW_SHOWNORMAL);
 
             return true;
         }

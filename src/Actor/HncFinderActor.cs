@@ -315,7 +315,7 @@ namespace HncFinder.Actor
             if (preview == null)
                 return false;
 
-            if (tabControl.SelectedIndex == 2 || tabControl.SelectedIndex == 3)
+            if (tabControl.SelectedIndex == (int)TabType.FileTab || tabControl.SelectedIndex == (int)TabType.FolderTab)
                 preview.Visibility = AttrType.Visibility.Invisible;
             else
                 preview.Visibility = AttrType.Visibility.Panel;
