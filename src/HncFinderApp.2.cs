@@ -420,7 +420,6 @@ namespace HncFinder
         void CheckIndexedFolder()
         {
             Version crntVersion = Assembly.GetExecutingAssembly().GetName().Version;
-            string versionStr = crntVersion.ToString();
 
             string savedVersion = RecentManager.GetFinderAppVersion();
             if (string.IsNullOrEmpty(savedVersion))

@@ -42,8 +42,7 @@ namespace HncFinder
 
             else
             {
-                string data = XmlToData(IniManager.GetElement(category, section, item), element);
-                return data;
+                return XmlToData(IniManager.GetElement(category, section, item), element);
             }
         }
 
@@ -185,7 +184,7 @@ namespace HncFinder
                 {
                     string path = XmlToData(IniManager.GetElement(category, section, item, i), element);
                     if (string.IsNullOrEmpty(path) == false)
-                        pathList.Add(path.ToString());
+                        pathList.Add(path);
                 }
                 return pathList;
             }
@@ -290,8 +289,7 @@ namespace HncFinder
             }
 
             // The returned strings are in element order, one per column.
-            List<string> headerInfo = XmlToData(IniManager.GetElement(category, section, item_tabType), element);
-            return headerInfo;
+            return XmlToData(IniManager.GetElement(category, section, item_tabType), element);
         }
 
         // 항목 보여주가 정보 저장

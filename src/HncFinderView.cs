@@ -86,8 +86,7 @@ namespace HncFinder
 
         public override View Find(string id, bool descendant)
         {
-            View found = base.Find(id, descendant, new View[] { view });
-            return found;
+            return base.Find(id, descendant, new View[] { view });
         }
 
         public override void Update(int flag)
