@@ -389,7 +389,7 @@ namespace HncFinder.Actor
     }
     #endregion
 
-    #region SortActor
+    #region HeaderColumnActor
     internal class BaseHeaderActor : HncFinderActor
     {
         protected override bool OnRun(RunEventArgs args)
@@ -465,7 +465,7 @@ namespace HncFinder.Actor
     }
     #endregion
 
-    #region HeaderColumnActor
+    #region SortActor
     internal class BaseSortActor : HncFinderActor
     {
         protected override bool OnRun(RunEventArgs args)
