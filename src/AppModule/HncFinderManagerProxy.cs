@@ -17,6 +17,7 @@ using System.Threading;
 using System.Xml.Linq;
 
 using HncFinder;
+using HncFinder.Dlg;
 
 namespace AppModule
 {
@@ -310,17 +311,16 @@ namespace AppModule
             return true;
         }
 
-        // HncFinderProgressDlg.ResumeResult: 1 resumed, 0 not paused, -1 no indexing to resume.
         public int ResumeIndexing()
         {
             if (!IsIndexingState())
-                return -1;
+                return (int)HncFinderProgressDlg.ResumeResult.NotResumed;
             if (!suspended)
-                return 0;
+                return (int)HncFinderProgressDlg.ResumeResult.NoNeedResume;
 
             suspended = false;
             running.Set();
-            return 1;
+            return (int)HncFinderProgressDlg.ResumeResult.SuccessResume;
         }
 
         public void StopIndexing()
